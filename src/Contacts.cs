@@ -307,7 +307,11 @@ namespace OOB
             }
 
             // Both paths persist to the local store.
-            m_ContactList.SaveLocally();
+            // A sync, when online mode allows one, saves locally first and stands in for it.
+            if (!TryAutoSynch())
+            {
+                m_ContactList.SaveLocally();
+            }
             VisualStateManager.GoToState(this, ContactsListState, true);
         }
 

@@ -8,7 +8,7 @@ namespace OOB
     public partial class MainPage : UserControl
     {
         /// <summary>
-        /// Loads MainPage.xaml, which holds only an empty LayoutRoot grid.
+        /// Loads MainPage.xaml, whose LayoutRoot grid holds the Contacts control.
         /// </summary>
         public MainPage()
         {
