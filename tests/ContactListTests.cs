@@ -18,11 +18,16 @@ namespace OOB.Tests
             return new ContactLocalStore() { Filename = "ServerContacts.xml", SaveContactState = false };
         }
 
-        static ContactList ResetList()
+        static ContactList JoinedList()
         {
-            ContactList list = new ContactList(
+            return new ContactList(
                 new ContactLocalStore() { Filename = "Contacts.xml", SaveContactState = true },
                 ServerStore());
+        }
+
+        static ContactList ResetList()
+        {
+            ContactList list = JoinedList();
             list.Reset();
             return list;
         }
@@ -68,9 +73,7 @@ namespace OOB.Tests
             SaveEdit(list[0], "john@other.example");
             list.SaveLocally();
 
-            ContactList reloaded = new ContactList(
-                new ContactLocalStore() { Filename = "Contacts.xml", SaveContactState = true },
-                ServerStore());
+            ContactList reloaded = JoinedList();
             reloaded.LoadLocal();
 
             Assert.Equal(new[] { Contact.State.Dirty, Contact.State.Saved, Contact.State.New }, reloaded.Select(c => c.CurrentState));
