@@ -81,15 +81,25 @@ namespace OOB
         protected override void InsertItem(int index, Contact item)
         {
             // Every added item is watched so that an edit moves the list to Unsynchronized;
-            // RemoveItem detaches the same handler.
+            // RemoveItem and ClearItems detach the same handler. An added contact that is not
+            // Saved is an unsaved edit itself.
             item.PropertyChanged += m_PropertyChangedHandler;
             base.InsertItem(index, item);
+            if (item.CurrentState != Contact.State.Saved)
+                CurrentState = State.Unsynchronized;
         }
 
         protected override void RemoveItem(int index)
         {
             this[index].PropertyChanged -= m_PropertyChangedHandler;
             base.RemoveItem(index);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (Contact contact in this)
+                contact.PropertyChanged -= m_PropertyChangedHandler;
+            base.ClearItems();
         }
 
         void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -70,6 +70,8 @@ namespace OOB.Tests
         {
             ContactList list = ResetList();
             list.Add(NewContact());
+            list.SaveLocally();
+            Assert.Equal(ContactList.State.SynchronizedLocal, list.CurrentState);
             SaveEdit(list[0], "john@other.example");
             list.SaveLocally();
 
