@@ -81,12 +81,11 @@ namespace OOB
         protected override void InsertItem(int index, Contact item)
         {
             // Every added item is watched so that an edit moves the list to Unsynchronized;
-            // RemoveItem and ClearItems detach the same handler. An added contact that is not
-            // Saved is an unsaved edit itself.
+            // RemoveItem and ClearItems detach the same handler. Adding an item is judged as an
+            // edit to it, so an added contact that is not Saved marks the list too.
             item.PropertyChanged += m_PropertyChangedHandler;
             base.InsertItem(index, item);
-            if (item.CurrentState != Contact.State.Saved)
-                CurrentState = State.Unsynchronized;
+            OnItemPropertyChanged(item, null);
         }
 
         protected override void RemoveItem(int index)
